@@ -16,6 +16,8 @@ namespace ZackArtificer
     /// a different plugin as far as they are concerned.
     /// </summary>
     [BepInPlugin("com.Veltetra.ZackArtificer", "Zack Artificer", "1.0.0")]
+    [R2API.Utils.ManualNetworkRegistration]
+    [EnigmaticThunder.Util.ManualNetworkRegistration]
     public class ZackArtificerPlugin : BaseUnityPlugin
     {
         // make a static reference to the instance of our BaseUnityPlugin

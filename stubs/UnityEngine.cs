@@ -60,9 +60,7 @@ namespace UnityEngine
         public void SetParent(Transform parent) => parent.children.Add(this);
     }
 
-    public class Behaviour : Component { }
-
-    public class MonoBehaviour : Behaviour { }
+    public class MonoBehaviour : Component { }
 
     public class ScriptableObject : Object
     {
@@ -85,7 +83,11 @@ namespace UnityEngine
         private static readonly Dictionary<string, Shader> loaded = new Dictionary<string, Shader>();
 
         // The running game loads a shader under its name.
-        public Shader(string name) => loaded[this.name = name] = this;
+        public Shader(string name)
+        {
+            this.name = name;
+            loaded[name] = this;
+        }
 
         public static Shader Find(string name) => loaded.GetValueOrDefault(name);
     }

@@ -81,8 +81,6 @@ namespace ZackArtificer
             // run the original method
             orig(self);
 
-            string name = self.name.ToLower();
-
             // The token must match the skin's nameToken exactly, and it is set for every language.
             self.SetStringByToken("VELTETRA_SKIN_ZACKARTIFICERSKINBASE_NAME", "Zack");
         }

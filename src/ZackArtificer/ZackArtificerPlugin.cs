@@ -114,7 +114,7 @@ namespace ZackArtificer
             // lets set the name of the body we want to give a skin to (the character)
             string bodyName = "MageBody";
             // this is what our skins name is going to be
-            string skinNameToken = "ZackArtificerSkinBase";
+            string skinName = "ZackArtificerSkinBase";
 
             // this can fail if the body can't be found or doesn't look the way we expect
             // so, we use a try/catch to safely check for if our new skin is being wrongly created
@@ -139,7 +139,7 @@ namespace ZackArtificer
                 // first, we give the skin def an icon
                 mySkin.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\ZackArtificer\\Icons\\ZackArtificerSkinBaseIcon.png");
                 // then, we name the skin def our pre-determined skin name
-                mySkin.name = skinNameToken;
+                mySkin.name = skinName;
                 // then, we give it a nameToken
                 mySkin.nameToken = "VELTETRA_SKIN_ZACKARTIFICERSKINBASE_NAME";
                 // then, we set its root object to the character's model gameobject
@@ -215,7 +215,7 @@ namespace ZackArtificer
             {
                 // One missing or misshaped part of the body stops only this skin from being added;
                 // the plugin itself still loads.
-                InstanceLogger.LogWarning("Failed to add \"" + skinNameToken + "\" skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
         }
